@@ -95,6 +95,8 @@ namespace SteamQuery
             */
 
             var obj = new ServerInfo(result);
+            obj.Ip = _ip.ToString();
+            obj.Port = _port.ToString();
 
             return obj;
         }

@@ -25,7 +25,7 @@ namespace SteamQuery
         public ServerInfo(byte[] buf)
         {
             // Flags start false and only become true when a field below sets them. Ip and Port are
-            // never set here and stay empty.
+            // not in the reply; Query.GetInfo sets them.
             Vac = false;
             Password = false;
             Locked = false;

@@ -14,7 +14,7 @@ namespace SteamQuery.Tests
             byte header = (byte) 'I', byte protocol = 17)
         {
             var reply = new List<byte> { 0xFF, 0xFF, 0xFF, 0xFF, header, protocol };
-            foreach (var text in new[] { "My Server", "de_dust", "cstrike", "Counter-Strike" })
+            foreach (var text in new[] { "My Server", "dust", "mygame", "My Game" })
                 reply.AddRange(Encoding.ASCII.GetBytes(text + "\0"));
             reply.AddRange(BitConverter.GetBytes((ushort) 240));
             reply.AddRange(new byte[] { 12, 32, 3, (byte) type, (byte) os, 1, 1 });
@@ -32,8 +32,8 @@ namespace SteamQuery.Tests
             var info = new ServerInfo(Reply());
 
             Assert.Equal("My Server", info.Name);
-            Assert.Equal("de_dust", info.Map);
-            Assert.Equal("Counter-Strike (cstrike)", info.Game);
+            Assert.Equal("dust", info.Map);
+            Assert.Equal("My Game (mygame)", info.Game);
             Assert.Equal("240", info.AppId);
             Assert.Equal("12", info.PlayerCount);
             Assert.Equal("32", info.MaxPlayers);
