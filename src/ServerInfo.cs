@@ -81,8 +81,8 @@ namespace SteamQuery
             index++;
             // Builds "game (folder)", for example "Game" and "dir" give "Game (dir)".
             Game = textBuffer4 + " (" + textBuffer3 + ")";
-            // Read as a signed 16-bit value, so IDs above 32767 come out negative.
-            var id = BitConverter.ToInt16(buf, index);
+            // The ID is an unsigned 16-bit value.
+            var id = BitConverter.ToUInt16(buf, index);
             index += 2;
             AppId = id.ToString();
             PlayerCount = buf[index++].ToString();

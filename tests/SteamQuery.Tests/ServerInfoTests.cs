@@ -16,7 +16,7 @@ namespace SteamQuery.Tests
             var reply = new List<byte> { 0xFF, 0xFF, 0xFF, 0xFF, header, protocol };
             foreach (var text in new[] { "My Server", "dust", "mygame", "My Game" })
                 reply.AddRange(Encoding.ASCII.GetBytes(text + "\0"));
-            reply.AddRange(BitConverter.GetBytes((ushort) 240));
+            reply.AddRange(BitConverter.GetBytes((ushort) 33930));
             reply.AddRange(new byte[] { 12, 32, 3, (byte) type, (byte) os, 1, 1 });
             reply.AddRange(Encoding.ASCII.GetBytes("1.0.0.1\0"));
             reply.Add(0xB0);
@@ -34,7 +34,7 @@ namespace SteamQuery.Tests
             Assert.Equal("My Server", info.Name);
             Assert.Equal("dust", info.Map);
             Assert.Equal("My Game (mygame)", info.Game);
-            Assert.Equal("240", info.AppId);
+            Assert.Equal("33930", info.AppId);
             Assert.Equal("12", info.PlayerCount);
             Assert.Equal("32", info.MaxPlayers);
             Assert.Equal("3", info.BotCount);
