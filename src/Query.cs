@@ -87,6 +87,11 @@ namespace SteamQuery
 
             var result = Send(requestInfo);
 
+            // A server may first answer with a challenge, 'A' and four bytes; the request is then
+            // sent again with those bytes appended.
+            if (result[4] == 'A')
+                result = Send(new Request(Request.Type.Info, new ArraySegment<byte>(result, 5, 4).ToArray()));
+
             /*
             <Header (byte * 4)> 'I' <Protocol version (byte)> <Server name (string)> <Map (string)> <Folder (string)>
             <Game (string)> <ID (short)> <Number of players (byte)> <Maximum players (byte)> <Number of bots (byte)>

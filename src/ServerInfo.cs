@@ -121,26 +121,46 @@ namespace SteamQuery
             index++;
             Version = version.ToString();
 
-            // The flag's value is not checked. Port and the 8-byte ID are always assumed present
-            // and are skipped.
-            index++; //skip extra data flag
+            // Each extra data field is there only when its bit is set in the flag: port 0x80,
+            // 8-byte ID 0x10, SourceTV port and name 0x40, keywords 0x20. Those before the
+            // keywords are skipped.
+            var extraDataFlag = buf[index++];
 
-            BitConverter.ToInt16(buf, index); //port
-            index += 2;
+            if ((extraDataFlag & 0x80) != 0)
+            {
+                BitConverter.ToInt16(buf, index); //port
+                index += 2;
+            }
 
-            index++; //skip steamid
-            index++;
-            index++;
-            index++;
-            index++;
-            index++;
-            index++;
-            index++;
+            if ((extraDataFlag & 0x10) != 0)
+            {
+                index++; //skip steamid
+                index++;
+                index++;
+                index++;
+                index++;
+                index++;
+                index++;
+                index++;
+            }
+
+            if ((extraDataFlag & 0x40) != 0)
+            {
+                index += 2; //skip SourceTV port
+                for (; buf[index] != 0; index++) //and name
+                {
+                }
+
+                index++;
+            }
 
             var tagList = new StringBuilder();
-            for (; buf[index] != 0; index++)
+            if ((extraDataFlag & 0x20) != 0)
             {
-                tagList.Append((char) buf[index]);
+                for (; buf[index] != 0; index++)
+                {
+                    tagList.Append((char) buf[index]);
+                }
             }
 
             // Trimming the trailing comma avoids an empty last tag, but an empty tag string still

@@ -15,11 +15,14 @@ namespace GameServer
             Encoding.Latin1.GetBytes("\xFF\xFF\xFF\xFFTSource Engine Query\0");
 
         // Arguments: port name map folder game appid players maxplayers bots type os password vac
-        // version keywords, with type and os as letters and password and vac as 0 or 1.
+        // version keywords [challenge], with type and os as letters and password, vac and the
+        // optional challenge as 0 or 1. With challenge 1 it answers a plain info request with a
+        // challenge, and the info reply goes only to a request that carries that challenge.
         public static void Main(string[] args)
         {
             var port = ushort.Parse(args[0]);
             var reply = Reply(args, port);
+            var challenge = args.Length > 15 && args[15] == "1" ? BitConverter.GetBytes(Environment.TickCount) : new byte[0];
 
             using (var socket = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp))
             {
@@ -31,8 +34,10 @@ namespace GameServer
                 {
                     EndPoint sender = new IPEndPoint(IPAddress.Any, 0);
                     var length = socket.ReceiveFrom(buffer, ref sender);
-                    if (buffer.Take(length).SequenceEqual(InfoRequest))
+                    if (buffer.Take(length).SequenceEqual(InfoRequest.Concat(challenge)))
                         socket.SendTo(reply, sender);
+                    else if (challenge.Length > 0 && buffer.Take(length).SequenceEqual(InfoRequest))
+                        socket.SendTo(new byte[] { 0xFF, 0xFF, 0xFF, 0xFF, (byte) 'A' }.Concat(challenge).ToArray(), sender);
                 }
             }
         }

@@ -18,14 +18,16 @@ namespace SteamQuery.Tests
             }
         }
 
-        [Fact]
-        public void QueriesTheStandInServer()
+        [Theory]
+        [InlineData("0")]
+        [InlineData("1")] // the server answers with a challenge first
+        public void QueriesTheStandInServer(string challenge)
         {
             var port = FreePort();
             var start = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true };
             foreach (var arg in new[] { Path.Combine(AppContext.BaseDirectory, "GameServer.dll"), port.ToString(),
                          "Test Server", "well", "team", "Team Game", "440", "5", "24", "2", "l", "w", "0", "1",
-                         "7.2", "alltalk,lt" })
+                         "7.2", "alltalk,lt", challenge })
                 start.ArgumentList.Add(arg);
 
             using (var server = Process.Start(start))

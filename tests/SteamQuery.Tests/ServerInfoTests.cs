@@ -8,10 +8,10 @@ namespace SteamQuery.Tests
     public class ServerInfoTests
     {
         /// <summary>
-        /// Lays out an info reply field by field, with the extra data flag, port, steam id and keywords.
+        /// Lays out an info reply field by field, with the extra data flag and the extra data it names.
         /// </summary>
         private static byte[] Reply(char type = 'd', char os = 'l', string keywords = "lt,secure",
-            byte header = (byte) 'I', byte protocol = 17)
+            byte header = (byte) 'I', byte protocol = 17, byte flag = 0xB0)
         {
             var reply = new List<byte> { 0xFF, 0xFF, 0xFF, 0xFF, header, protocol };
             foreach (var text in new[] { "My Server", "dust", "mygame", "My Game" })
@@ -19,10 +19,17 @@ namespace SteamQuery.Tests
             reply.AddRange(BitConverter.GetBytes((ushort) 33930));
             reply.AddRange(new byte[] { 12, 32, 3, (byte) type, (byte) os, 1, 1 });
             reply.AddRange(Encoding.ASCII.GetBytes("1.0.0.1\0"));
-            reply.Add(0xB0);
-            reply.AddRange(BitConverter.GetBytes((ushort) 27015));
-            reply.AddRange(new byte[8]);
-            reply.AddRange(Encoding.ASCII.GetBytes(keywords + "\0"));
+            reply.Add(flag);
+            if ((flag & 0x80) != 0)
+                reply.AddRange(BitConverter.GetBytes((ushort) 27015));
+            if ((flag & 0x10) != 0)
+                reply.AddRange(new byte[8]);
+            if ((flag & 0x40) != 0)
+                reply.AddRange(Encoding.Latin1.GetBytes("\x87\x69SourceTV\0")); // port 27015, name
+            if ((flag & 0x20) != 0)
+                reply.AddRange(Encoding.ASCII.GetBytes(keywords + "\0"));
+            if ((flag & 0x01) != 0)
+                reply.AddRange(BitConverter.GetBytes(440UL));
             return reply.ToArray();
         }
 
@@ -80,6 +87,15 @@ namespace SteamQuery.Tests
         public void LocksOnlyOnLtTag(string keywords, bool locked)
         {
             Assert.Equal(locked, new ServerInfo(Reply(keywords: keywords)).Locked);
+        }
+
+        [Theory]
+        [InlineData(0x20, "lt,secure")] // no port and no steam id
+        [InlineData(0xF1, "lt,secure")] // SourceTV port and name, and the game id
+        [InlineData(0x91, "")] // no keywords
+        public void ReadsOnlyTheExtraDataTheFlagNames(byte flag, string tags)
+        {
+            Assert.Equal(tags.Split(','), new ServerInfo(Reply(flag: flag)).Tags);
         }
     }
 }
